@@ -207,7 +207,7 @@ namespace Symbol.Marshaller
 		{
 			if (bAscii)
 			{
-				IntPtr p = new IntPtr(pPtr.ToInt32() + nOffset);
+				IntPtr p = new IntPtr(pPtr.ToInt64() + nOffset);
 				s = "";
 				for (int i = 0; i < nSize; i++)
 				{
@@ -221,7 +221,7 @@ namespace Symbol.Marshaller
 			}
 			else
 			{
-				IntPtr p = new IntPtr(pPtr.ToInt32() + nOffset);
+				IntPtr p = new IntPtr(pPtr.ToInt64() + nOffset);
 				// Reads until a zero character and ignores nSize, so the slot must hold a
 				// terminator.
 				s = System.Runtime.InteropServices.Marshal.PtrToStringUni(p);
