@@ -4,7 +4,7 @@ using System.Resources;
 using System.Threading;
 using Xunit;
 
-namespace MagStripe.Tests
+namespace MagStripeTests
 {
 	/// <summary>
 	/// The common parts under Symbol that need no native library.
@@ -14,7 +14,7 @@ namespace MagStripe.Tests
 		[Fact]
 		public void ComponentTrackSeparatorRejectsOutOfRangeAndKeepsValue()
 		{
-			MagStripeParameters p = new MagStripeParameters();
+			MagStripe.MagStripeParameters p = new MagStripe.MagStripeParameters();
 			p.TrackSeparator = 7;
 			Assert.ThrowsAny<Exception>(() => p.TrackSeparator = 256);
 			Assert.ThrowsAny<Exception>(() => p.TrackSeparator = -1);

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 using Symbol.Marshaller;
 using Xunit;
 
-namespace MagStripe.Tests
+namespace MagStripeTests
 {
 	/// <summary>
 	/// SymbolMarshal and the marshal objects, on memory from SymbolMarshal.AllocHGlobal.

@@ -3,7 +3,7 @@ using System.Diagnostics;
 using Symbol;
 using Xunit;
 
-namespace MagStripe.Tests
+namespace MagStripeTests
 {
 	/// <summary>
 	/// Registry, events, last error and platform through Symbol.Win32 on the CoreDLL stand-in.

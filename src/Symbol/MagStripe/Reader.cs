@@ -94,8 +94,11 @@ namespace Symbol.MagStripe
 				this.Actions.Dispose();
 				m_bAllowEvents = false;
 				SignalEvent( States.CLOSING );
-				// Blocks until EventThread sets the close event on exit.
-				m_hCloseEvent.WaitOne();
+				// Blocks until EventThread sets the close event on exit. Dispose keeps the
+				// messages of its thread flowing, so that an event being delivered can finish.
+				while( !m_hCloseEvent.WaitOne( 10, false ) )
+					if( disposing )
+						Application.DoEvents();
 				if( disposing )
 				{
 					// Clearing IsOpen lets another reader open this device again.
@@ -354,6 +357,9 @@ namespace Symbol.MagStripe
 			{
 				m_bIsSimulated = true;
 			}
+			// Invoke needs the controls' handles, made here on the thread that builds the reader.
+			m_ReadInvokeControl.CreateControl();
+			m_StatusInvokeControl.CreateControl();
 			// The event thread is queued before events are allowed and before the first state is
 			// signalled.
 			ThreadPool.QueueUserWorkItem(new WaitCallback(EventThread));
