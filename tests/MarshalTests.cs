@@ -41,6 +41,9 @@ namespace MagStripeTests
 			Assert.Equal(0x7F, Marshal.ReadByte(m_p, 105));
 			Assert.Equal(105, SymbolMarshal.UnmarshalStringFrom(m_p, 100, ref s, 5, true));
 			Assert.Equal("ASCII", s);
+			SymbolMarshal.MarshalStringTo(m_p, 120, "AB", 11, true);
+			Assert.Equal(131, SymbolMarshal.UnmarshalStringFrom(m_p, 120, ref s, 11, true));
+			Assert.Equal("AB", s);
 		}
 
 		[Fact]

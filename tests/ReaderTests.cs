@@ -11,6 +11,7 @@ namespace MagStripeTests
 	/// <summary>
 	/// Symbol.MagStripe.Reader on the simulated reader: actions, events, parameters and settings tools.
 	/// </summary>
+	[Collection("Reader")]
 	public class ReaderTests : IDisposable
 	{
 		static Device m_device = new Device("Simulate");

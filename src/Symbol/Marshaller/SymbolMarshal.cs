@@ -212,10 +212,8 @@ namespace Symbol.Marshaller
 				for (int i = 0; i < nSize; i++)
 				{
 					byte x = System.Runtime.InteropServices.Marshal.ReadByte(p, i);
-					s = s.Insert(s.Length, ((char)x).ToString());
-					// The zero byte has already been appended, so a terminated string ends with a
-					// '\0' character.
 					if (x == 0) break;
+					s = s.Insert(s.Length, ((char)x).ToString());
 				}
 				return nOffset + nSize;
 			}
