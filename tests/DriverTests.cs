@@ -64,6 +64,7 @@ namespace MagStripeTests
 			Assert.Equal(Results.SUCCESS, Read(data).Result);
 			Assert.Equal("B" + "CARD^NAME^3001", data.Track1Data);
 			Assert.Equal("MSR3000:COM1", data.Source);
+			Assert.InRange(data.TimeStamp, DateTime.Now.AddSeconds(-10), DateTime.Now);
 
 			m_reader.Actions.Read(data);
 			m_reader.Actions.Flush();

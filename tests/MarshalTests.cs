@@ -70,6 +70,7 @@ namespace MagStripeTests
 		{
 			Assert.Equal(1, new UintObject(300, 1).MarshalTo(m_p, 0));
 			Assert.Equal(44, Marshal.ReadByte(m_p, 0));
+			Assert.Equal(7, new GapObject(6).MarshalTo(m_p, 1));
 			Assert.Throws<Symbol.Exceptions.WrongMarshalSizeException>(() => new UintObject(1, 3));
 
 			FloatObject f = new FloatObject();

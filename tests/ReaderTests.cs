@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Symbol;
 using Symbol.Attributes;
 using Symbol.Exceptions;
@@ -63,6 +64,11 @@ namespace MagStripeTests
 			Assert.Equal((int)Results.MSR3000_ERR_SIZE, Assert.Throws<OperationFailureException>(() => p.Track1Format = "123456").Result);
 			p.Preamble = "1234567890";
 			Assert.Equal("1234567890", p.Preamble);
+
+			ReservedChar[] rc = { p.ReservedChar1, p.ReservedChar2, p.ReservedChar3, p.ReservedChar4, p.ReservedChar5, p.ReservedChar6 };
+			for (int i = 0; i < rc.Length; i++)
+				rc[i].format = (byte)(i + 1);
+			Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6 }, rc.Select(r => r.format));
 		}
 
 		[Fact]

@@ -26,6 +26,7 @@ namespace MagStripeTests
 			IntPtr hKey = CreateKey("SOFTWARE\\Test");
 			Assert.Equal(0, Win32.W32RegSetString(hKey, "Name", "Reader"));
 			Assert.Equal(0, Win32.W32RegSetDWORD(hKey, "Count", 42));
+			Assert.Equal(0, Win32.W32RegSetKey(hKey, "Kind", 0, (int)Win32.RegTypes.REG_SZ, "Stripe", 260));
 			Assert.Equal(0, Win32.W32RegCloseKey(hKey));
 
 			IntPtr hOpen;
@@ -35,6 +36,8 @@ namespace MagStripeTests
 			Assert.Equal(0, Win32.W32RegQueryString(hOpen, "Name", ref s));
 			Assert.Equal(0, Win32.W32RegQueryDword(hOpen, "count", out n));
 			Assert.Equal("Reader", s);
+			Assert.Equal(0, Win32.W32RegQueryString(hOpen, "Kind", ref s));
+			Assert.Equal("Stripe", s);
 			Assert.Equal(42, n);
 			Assert.Equal(2, Win32.W32RegQueryDword(hOpen, "Missing", out n));
 
