@@ -358,10 +358,12 @@ uint32_t WaitForMultipleObjects(int count, const int32_t *hs, int all, int ms)
 			rc = all ? 0 : (uint32_t)first;
 			break;
 		}
-		if (ms == 0 || (ms != -1 && pthread_cond_timedwait(&changed, &lock, &until) != 0))
+		if (ms == 0)
 			break;
 		if (ms == -1)
 			pthread_cond_wait(&changed, &lock);
+		else if (pthread_cond_timedwait(&changed, &lock, &until) != 0)
+			break;
 	}
 	pthread_mutex_unlock(&lock);
 	return rc;
