@@ -74,6 +74,27 @@ namespace MagStripeTests
 		}
 
 		[Fact]
+		public void ReservedCharactersReachTheDeviceAndSurviveRestore()
+		{
+			Open("%BC^N^3001?", "%BC^N^3001?", "%BC^N^3001?");
+			CreditCardReaderData data = new CreditCardReaderData();
+			Read(data);
+			m_reader.Parameters.ReservedChar1.format = 5;
+			Read(data);
+			m_reader.Actions.Disable();
+			m_reader.Actions.Enable();
+			Assert.Equal(5, m_reader.Parameters.ReservedChar1.format);
+
+			object saved = m_reader.Changes.Save();
+			m_reader.Parameters.ReservedChar1.format = 7;
+			m_reader.Changes.Restore(saved);
+			Read(data);
+			m_reader.Actions.Disable();
+			m_reader.Actions.Enable();
+			Assert.Equal(5, m_reader.Parameters.ReservedChar1.format);
+		}
+
+		[Fact]
 		public void VersionComesFromTheDriver()
 		{
 			Environment.SetEnvironmentVariable("MSRAPI32_FIRMWARE", "FW 2.5");
@@ -115,9 +136,10 @@ namespace MagStripeTests
 		[Fact]
 		public void CardParsingRules()
 		{
-			Open("%A4111^DOE/JOHN^2512?", "%B4111^DOE/JOHN 2512?", "%B4111^DOE/JOHN^2513?", "%B4111^DOE/JOHN^AB12?");
+			Open("%A4111^DOE/JOHN^2512?", "%B4111^DOE/JOHN 2512?", "%B4111^DOE/JOHN^2513?", "%B4111^DOE/JOHN^AB12?",
+				"%B4111^DOE/JOHN^0201?");
 			CreditCardReaderData data = new CreditCardReaderData();
-			for (int i = 0; i < 3; i++)
+			for (int i = 0; i < 4; i++)
 			{
 				Read(data);
 				Assert.False(data.IsValid);

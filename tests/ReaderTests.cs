@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Symbol;
 using Symbol.Attributes;
 using Symbol.Exceptions;
@@ -54,6 +55,34 @@ namespace MagStripeTests
 		}
 
 		[Fact]
+		public void ReadStartedByTheReadHandlerStaysPending()
+		{
+			CreditCardReaderData data = new CreditCardReaderData();
+			int reads = 0;
+			m_reader.ReadNotify += (s, e) => { if (++reads == 1) m_reader.Actions.Read(data); };
+			m_reader.Actions.Enable();
+			m_reader.Actions.Read(data);
+			Assert.True(Pump.Until(() => reads == 1));
+			Thread.Sleep(100);
+			Assert.Equal(Results.E_SCN_READPENDING, data.Result);
+			Assert.Throws<InvalidRequestException>(() => m_reader.Actions.Read(data));
+			Assert.True(Pump.Until(() => reads == 2));
+		}
+
+		[Fact]
+		public void StatusFollowsEveryStateChange()
+		{
+			List<States> states = new List<States>();
+			m_reader.StatusNotify += (s, e) => states.Add(m_reader.GetNextStatus().State);
+			m_reader.Actions.Enable();
+			Thread.Sleep(100);
+			m_reader.Actions.Disable();
+			m_reader.Actions.Enable();
+			Pump.Until(() => states.Count == 3, 1000);
+			Assert.Equal(new[] { States.IDLE, States.STOPPED, States.IDLE }, states.ToArray());
+		}
+
+		[Fact]
 		public void ParametersCheckSizeAndRange()
 		{
 			Assert.Throws<ArgumentNullException>(() => m_reader.Parameters);
@@ -74,6 +103,7 @@ namespace MagStripeTests
 		[Fact]
 		public void RestoreBringsBackSavedParameters()
 		{
+			m_reader.Changes.Restore(m_reader.Changes.Save());
 			m_reader.Actions.Enable();
 			m_reader.Parameters.Terminator = TerminatorChars.CR_MODE;
 			m_reader.Parameters.Preamble = "AB";

@@ -39,6 +39,8 @@ namespace MagStripeTests
 			Assert.Equal(0, Win32.W32RegQueryString(hOpen, "Kind", ref s));
 			Assert.Equal("Stripe", s);
 			Assert.Equal(42, n);
+			Assert.Equal(0, Win32.W32RegSetString(hOpen, "Long", new string('x', 200)));
+			Assert.Equal(234, Win32.W32RegQueryString(hOpen, "Long", ref s));
 			Assert.Equal(2, Win32.W32RegQueryDword(hOpen, "Missing", out n));
 
 			IntPtr hSoftware;

@@ -9,7 +9,7 @@ namespace MagStripe
 		SUCCESS = unchecked((int)0L),
 		CANCELED = unchecked((int)-1610612707L),
 		NOTENABLED = unchecked((int)-1610612720L),
-		PENDING = unchecked((int)-1610612705L),
+		PENDING = unchecked((int)-1610612704L),
 
 		MSR3000_ERR_PARAMETER = unchecked((int)0x20000002),
 		MSR3000_ERR_SIZE = unchecked((int)0x20000006),

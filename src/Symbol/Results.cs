@@ -18,7 +18,7 @@ namespace Symbol
 		/// </summary>
 		CANCELED = unchecked((int)-1610612707L),
 		NOTENABLED = unchecked((int)-1610612720L),
-		PENDING = unchecked((int)-1610612705L),
+		PENDING = unchecked((int)-1610612704L),
 
 		/// <summary>
 		/// The MSR3000 codes reuse the values of the MSR_ERR codes below.

@@ -190,13 +190,12 @@ namespace Symbol
 
 
 		/// <summary>
-		/// Always writes MaxPath (260) bytes whatever the string length. Strings longer than 129
-		/// characters would overflow the 260-byte buffer.
+		/// Writes MaxPath (260) bytes, or the whole string and its terminator when that is longer.
 		/// </summary>
 		public static int W32RegSetString(IntPtr hKey, string sValueName, string sValue)
 		{
-			uint dwSize = SymbolMarshal.MaxPath;
-			IntPtr ipq = SymbolMarshal.AllocHGlobal(SymbolMarshal.MaxPath);
+			uint dwSize = (uint)Math.Max(SymbolMarshal.MaxPath, (sValue.Length + 1) * 2);
+			IntPtr ipq = SymbolMarshal.AllocHGlobal((int)dwSize);
 			SymbolMarshal.MarshalStringTo(ipq, 0, sValue, sValue.Length);	// default length
 			int nStatus = RegSetValueEx(hKey, sValueName, 0, (int)RegTypes.REG_SZ,
 				ipq, (int)dwSize);
@@ -255,11 +254,12 @@ namespace Symbol
 		}
 
 		/// <summary>
-		/// nDataSize is passed straight to the registry and is not tied to the 260-byte buffer.
+		/// nDataSize is passed straight to the registry and is not tied to the buffer, which holds
+		/// at least 260 bytes.
 		/// </summary>
 		public static int W32RegSetKey(IntPtr iphKey, string sValueName, int nReserved, int nType,	string sData, int nDataSize)
 		{
-			IntPtr ipq = SymbolMarshal.AllocHGlobal(SymbolMarshal.MaxPath);
+			IntPtr ipq = SymbolMarshal.AllocHGlobal(Math.Max(SymbolMarshal.MaxPath, (sData.Length + 1) * 2));
 			SymbolMarshal.MarshalStringTo(ipq, 0, sData, sData.Length);	// default length
 			int nStatus = RegSetValueEx(iphKey, sValueName, nReserved, nType,
 				ipq, nDataSize);
@@ -273,7 +273,7 @@ namespace Symbol
 			// maxsize is in characters on input and holds the name length on return.
 			uint maxsize = SymbolMarshal.MaxPath;
 			sSubKey = null;
-			IntPtr ipSubKey = SymbolMarshal.AllocHGlobal((int)maxsize);
+			IntPtr ipSubKey = SymbolMarshal.AllocHGlobal((int)maxsize * 2);
 
 			retVal = RegEnumKeyEx(hKey, (uint)nIndex, ipSubKey, ref maxsize, 0, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero);
 			if (retVal != 0)
@@ -314,7 +314,10 @@ namespace Symbol
 			string sData = null;
 			n = W32RegQueryString(iphKey, sSubKeyName, ref sData);
 			if (n != 0)
+			{
+				W32RegCloseKey(iphKey);
 				return SimulationFlagType.error;
+			}
 			if (sData.StartsWith("Always"))
 			{
 				W32RegCloseKey(iphKey);
@@ -330,6 +333,7 @@ namespace Symbol
 				W32RegCloseKey(iphKey);
 				return SimulationFlagType.Auto;
 			}
+			W32RegCloseKey(iphKey);
 			return SimulationFlagType.error;
 
 		}

@@ -107,8 +107,8 @@ namespace Symbol.MagStripe
 		}
 
 		/// <summary>
-		/// The base is copied first; the flag then decides between rebuilding every slot and
-		/// setting m_Objects to null.
+		/// The base is copied first; the flag then decides between copying every slot into new
+		/// objects and setting m_Objects to null.
 		/// </summary>
 		public AccessMagStripeSetting( AccessMagStripeSetting msrParams, bool bRecurseIntoSubClasses) : base((Accessable)msrParams) 
 			//Deep copy constructor
@@ -139,6 +139,19 @@ namespace Symbol.MagStripe
 				Objects[18] = new AddedField();
 				Objects[19] = new SendCmd();
 				Objects[20] = new FlexField();
+				// The nested slots then take msrParams' values, field by field.
+				for( int i = 12; i < ObjCount; i++ )
+				{
+					object[] from = ((Accessable)msrParams.Objects[i]).Objects;
+					object[] to = ((Accessable)Objects[i]).Objects;
+					for( int j = 0; j < to.Length; j++ )
+					{
+						if( to[j] is UintObject )
+							((UintObject)to[j]).u = ((UintObject)from[j]).u;
+						else
+							((StringObject)to[j]).s = ((StringObject)from[j]).s;
+					}
+				}
 			}
 			else
 			{

@@ -83,10 +83,8 @@ namespace Symbol.MagStripe
                     }
                     catch
                     {
-                        // Unparsable digits fall back to January 2002, so IsValid still returns
-                        // true with expiry 31 Jan 2002.
-                        iYear = 2;
-                        imonth = 1;
+                        // Missing or unparsable expiry digits make the data invalid.
+                        return false;
                     }
 
                     // A month outside 1..12 throws here, which makes IsValid false. The expiry is

@@ -202,10 +202,12 @@ namespace Symbol.MagStripe
         {        
             IntPtr ipSetting = msrSetting.AllocMarshalPtr();            
             msrSetting.MarshalTo(ipSetting, 0);
-            // The native return code is ignored here, so a rejected setting raises no exception
-            // and the caller still clears its Modified flag.
-            MSR_SendSetting(m_clsReader.m_hReader, ipSetting);
+            Results eRet = (Results)MSR_SendSetting(m_clsReader.m_hReader, ipSetting);
             msrSetting.FreeMarshalPtr(ipSetting);
+            if (eRet != Results.SUCCESS)
+            {
+                throw new Symbol.Exceptions.OperationFailureException("MSR_SendSetting", eRet);
+            }
         }
 
         public uint GetPINBlock(string sPANData, byte btEncryptionFormat, UInt16 ushPINEntryTimeout, ref byte[] baEncryptedPINData)

@@ -28,7 +28,7 @@ namespace Symbol.MagStripe
 		internal Version					m_clsVersion;
 		internal MagStripeParams			m_clsParameters;
 		internal Actions					m_clsActions;
-		private Queue						m_EventQ							= new Queue();
+		private Queue						m_EventQ							= Queue.Synchronized( new Queue() );
 		internal Queue						m_ReadEventQ;
 		internal Queue						m_StatusEventQ;
 		private AutoResetEvent				m_hEvent							= new AutoResetEvent( false );
@@ -289,7 +289,7 @@ namespace Symbol.MagStripe
 			{
 				al = new ArrayList();
 				al.Add( m_clsParameters );
-				al.Add( m_clsParameters.Changes.SaveEx( bRecurseIntoSubClasses ) );
+				al.Add( ( m_clsParameters == null ) ? null : m_clsParameters.Changes.SaveEx( bRecurseIntoSubClasses ) );
 			}
 			return al;
 		}
@@ -368,12 +368,16 @@ namespace Symbol.MagStripe
 		}
 		internal void SignalEvent( States MagStripeState )
 		{
-			// A state equal to the current one is dropped, so repeating a state raises no status
-			// event.
-			if( MagStripeState != m_CurrentState )
+			// A state equal to the last one signalled is dropped, so repeating a state raises no
+			// status event.
+			lock( m_EventQ )
 			{
-				m_EventQ.Enqueue( MagStripeState );
-				m_hEvent.Set();
+				if( MagStripeState != m_CurrentState )
+				{
+					m_CurrentState = MagStripeState;
+					m_EventQ.Enqueue( MagStripeState );
+					m_hEvent.Set();
+				}
 			}
 		}
 		/// <summary>
@@ -488,7 +492,7 @@ namespace Symbol.MagStripe
 			{
 				if ( m_EventQ.Count > 0 )
 				{
-					m_CurrentState = StatusEvent = (States)m_EventQ.Dequeue();
+					StatusEvent = (States)m_EventQ.Dequeue();
 				
 					// CLOSING ends the loop before any status event is raised for it.
 					if ( StatusEvent == States.CLOSING )

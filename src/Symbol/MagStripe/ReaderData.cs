@@ -97,9 +97,9 @@ namespace Symbol.MagStripe
 		bool m_bAllowReads;
 
 		/// <summary>
-		/// Locking object for the reader's pending read list.
+		/// Locking object for the reader's pending read list: the list itself, from the read's start.
 		/// </summary>
-		readonly object m_AccessPendingReads;
+		object m_AccessPendingReads;
 
 		/// <summary>
 		/// Signalled when the reader thread exits.
@@ -533,6 +533,7 @@ namespace Symbol.MagStripe
 				}
 
 				m_clsReader = TheReader;
+				m_AccessPendingReads = TheReader.m_PendingReads;
 				// Both flags are set before the work item is queued, so Dispose sees the read as
 				// pending and the thread may raise its event.
 				m_bAllowReads = true;
@@ -725,6 +726,7 @@ namespace Symbol.MagStripe
 		private void ReadThread(object state) 
 		{
 			uint uiError = 0;
+			bool bRaise = false;
 
             try
             {
@@ -870,10 +872,7 @@ namespace Symbol.MagStripe
                 // Cleared before the event so a handler can start the next read on this same
                 // object, as MagStripe does.
                 m_bReadPending = false;
-                if (true == m_bAllowReads)
-                {
-                    m_clsReader.RaiseReadEvent(this);
-                }
+                bRaise = true;
             }
             catch (Symbol.Exceptions.OperationFailureException ex)
             {
@@ -913,10 +912,7 @@ namespace Symbol.MagStripe
                 }
 
                 m_bReadPending = false;
-                if (true == m_bAllowReads)
-                {
-                    m_clsReader.RaiseReadEvent(this);
-                }
+                bRaise = true;
             }
             catch (System.ObjectDisposedException)
             {
@@ -924,9 +920,14 @@ namespace Symbol.MagStripe
             finally
             {
                 // Runs on every path, including the silently caught disposal case, so Dispose's
-                // WaitOne always returns.
+                // WaitOne always returns. It runs before the event, so a read that the event's
+                // handler starts keeps its pending flag and its close event.
                 m_bReadPending = false;
                 m_hCloseThreadEvent.Set();
+            }
+            if (true == bRaise && true == m_bAllowReads)
+            {
+                m_clsReader.RaiseReadEvent(this);
             }
         }
 
