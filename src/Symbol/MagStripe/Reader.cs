@@ -382,7 +382,10 @@ namespace Symbol.MagStripe
 		}
 		/// <summary>
 		/// The item is queued before handlers run, so a handler can take it with GetNextReaderData.
+		/// Raises run one at a time, so that the clean-up below finds only the item that its own
+		/// raise queued, even when a handler reads again into the same data.
 		/// </summary>
+		[System.Runtime.CompilerServices.MethodImpl( System.Runtime.CompilerServices.MethodImplOptions.Synchronized )]
 		internal void RaiseReadEvent( Object o )
 		{
 			System.Threading.Monitor.Enter(m_ReadEventQ);
