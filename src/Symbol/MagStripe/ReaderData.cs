@@ -97,11 +97,6 @@ namespace Symbol.MagStripe
 		bool m_bAllowReads;
 
 		/// <summary>
-		/// Locking object for the reader's pending read list: the list itself, from the read's start.
-		/// </summary>
-		object m_AccessPendingReads;
-
-		/// <summary>
 		/// Signalled when the reader thread exits.
 		/// </summary>
 		System.Threading.ManualResetEvent m_hCloseThreadEvent = new System.Threading.ManualResetEvent(true);
@@ -154,7 +149,6 @@ namespace Symbol.MagStripe
 			// A read buffer of 500 is the default whenever no size is passed in.
 			m_iBufferSize = 500;
 			m_sData = "";
-			m_AccessPendingReads = new object();
 		}
 
 		/// <summary>
@@ -165,7 +159,6 @@ namespace Symbol.MagStripe
 		{
 			m_iBufferSize = bufferSize;
 			m_sData = "";
-			m_AccessPendingReads = new object();
 		}
 
 		/// <summary>
@@ -178,7 +171,6 @@ namespace Symbol.MagStripe
         {
             m_iBufferSize = 500;
             m_sData = "";
-            m_AccessPendingReads = new object();
 
             //Check the range of PIN Entry timeout
             if (0 > PINEntryTimeout || 0xFFFF < PINEntryTimeout)
@@ -533,13 +525,12 @@ namespace Symbol.MagStripe
 				}
 
 				m_clsReader = TheReader;
-				m_AccessPendingReads = TheReader.m_PendingReads;
 				// Both flags are set before the work item is queued, so Dispose sees the read as
 				// pending and the thread may raise its event.
 				m_bAllowReads = true;
 				m_bReadPending = true;
 
-				lock (m_AccessPendingReads)
+				lock (m_clsReader.m_PendingReads)
 				{		
 					// Registered before queuing so ReadThread's Remove always finds this entry.
 					m_clsReader.m_PendingReads.Add(this);
@@ -863,7 +854,7 @@ namespace Symbol.MagStripe
                 }
                 // Unregistered before IDLE is signalled and before the event, so Flush's pending
                 // count can drop to zero.
-                lock (m_AccessPendingReads)
+                lock (m_clsReader.m_PendingReads)
                 {		
                     m_clsReader.m_PendingReads.Remove(this);
                 }
@@ -883,7 +874,7 @@ namespace Symbol.MagStripe
                 m_sEventText = "Read Canceled";
                 m_Result = Results.CANCELED;
 
-                lock (m_AccessPendingReads)
+                lock (m_clsReader.m_PendingReads)
                 {
                     m_clsReader.m_PendingReads.Remove(this);
                 }
