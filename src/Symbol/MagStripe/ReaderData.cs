@@ -879,24 +879,24 @@ namespace Symbol.MagStripe
                     m_clsReader.m_PendingReads.Remove(this);
                 }
 
-                // For this driver code the reader is disabled and re-enabled before the event is
+                // For a power-down the reader is disabled and re-enabled before the event is
                 // raised.
-                if (ex.Result == 536870937)
+                if (ex.Result == (int)Results.MSR_ERR_POWERDOWN)
                 {
                     m_clsReader.Actions.Disable();
                     m_clsReader.Actions.Enable();
                 }
 
                 // Specific driver codes map to distinct results. Any other code stays CANCELED.
-                if (ex.Result == 536870945)
+                if (ex.Result == (int)Results.MSR3000_ERR_DEVICEREMOVED)
                     m_Result = Results.MSR3000_ERR_DEVICEREMOVED;
 
-                if (ex.Result == 536870921)
+                if (ex.Result == (int)Results.MSR_ERR_TIMEOUT)
                 {
                     m_sEventText = "Read Timeout";
                     m_Result = Results.MSR_ERR_TIMEOUT;
                 }
-                if (ex.Result == 536870928)
+                if (ex.Result == (int)Results.MSR3000_ERR_NODATA)
                 {
                     m_sEventText = "No Data";
                     m_Result = Results.MSR3000_ERR_NODATA;
