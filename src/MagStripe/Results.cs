@@ -6,15 +6,15 @@ namespace MagStripe
 	/// </summary>
 	public enum Results : int
 	{
-		SUCCESS = unchecked((int)0L),
-		CANCELED = unchecked((int)-1610612707L),
-		NOTENABLED = unchecked((int)-1610612720L),
-		PENDING = unchecked((int)-1610612704L),
+		SUCCESS = 0,
+		CANCELED = -1610612707,
+		NOTENABLED = -1610612720,
+		PENDING = -1610612704,
 
-		MSR3000_ERR_PARAMETER = unchecked((int)0x20000002),
-		MSR3000_ERR_SIZE = unchecked((int)0x20000006),
-		MSR3000_ERR_NODATA = unchecked((int)0x20000010),
-		MSR3000_ERR_OSERROR = unchecked((int)0x2000001A),
-		MSR3000_ERR_DEVICEREMOVED = unchecked((int)0x20000021),
+		MSR3000_ERR_PARAMETER = 0x20000002,
+		MSR3000_ERR_SIZE = 0x20000006,
+		MSR3000_ERR_NODATA = 0x20000010,
+		MSR3000_ERR_OSERROR = 0x2000001A,
+		MSR3000_ERR_DEVICEREMOVED = 0x20000021,
 	}
 }
