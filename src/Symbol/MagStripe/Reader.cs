@@ -388,22 +388,16 @@ namespace Symbol.MagStripe
 		[System.Runtime.CompilerServices.MethodImpl( System.Runtime.CompilerServices.MethodImplOptions.Synchronized )]
 		internal void RaiseReadEvent( Object o )
 		{
-			System.Threading.Monitor.Enter(m_ReadEventQ);
-			try
+			lock( m_ReadEventQ )
 			{
 				m_ReadEventQ.Enqueue( o );
-			}
-			finally
-			{
-				System.Threading.Monitor.Exit(m_ReadEventQ);
 			}
 
 			try
 			{
 				this.OnReadNotify( EventArgs.Empty );
 
-				System.Threading.Monitor.Enter(m_ReadEventQ);
-				try
+				lock( m_ReadEventQ )
 				{
 					// If the handler left the item at the head, it is discarded, so unread items
 					// do not pile up. Exceptions from handlers are swallowed.
@@ -412,10 +406,6 @@ namespace Symbol.MagStripe
 						m_ReadEventQ.Dequeue();
 					}
 				}
-				finally
-				{
-					System.Threading.Monitor.Exit(m_ReadEventQ);
-				}
 			}
 			catch
 			{
@@ -423,45 +413,28 @@ namespace Symbol.MagStripe
 		}
 		internal Object GetNextReaderDataObject()
 		{
-			Object o;
-			System.Threading.Monitor.Enter(m_ReadEventQ);
-			try
+			lock( m_ReadEventQ )
 			{
-				o = m_ReadEventQ.Dequeue();
+				return m_ReadEventQ.Dequeue();
 			}
-			finally
-			{
-				System.Threading.Monitor.Exit(m_ReadEventQ);
-			}
-			return o;
 		}
 		internal void RaiseStatusEvent( Object o )
 		{
-			System.Threading.Monitor.Enter(m_StatusEventQ);
-			try
+			lock( m_StatusEventQ )
 			{
 				m_StatusEventQ.Enqueue( o );
-			}
-			finally
-			{
-				System.Threading.Monitor.Exit(m_StatusEventQ);
 			}
 
 			try
 			{
 				this.OnStatusNotify( EventArgs.Empty );
 
-				System.Threading.Monitor.Enter(m_StatusEventQ);
-				try
+				lock( m_StatusEventQ )
 				{
 					if( ( m_StatusEventQ.Count > 0 ) && ( o == m_StatusEventQ.Peek() ) )
 					{
 						m_StatusEventQ.Dequeue();
 					}
-				}
-				finally
-				{
-					System.Threading.Monitor.Exit(m_StatusEventQ);
 				}
 			}
 			catch
@@ -470,17 +443,10 @@ namespace Symbol.MagStripe
 		}
 		internal Object GetNextStatusObject()
 		{
-			Object o;
-			System.Threading.Monitor.Enter(m_StatusEventQ);
-			try
+			lock( m_StatusEventQ )
 			{
-				o = m_StatusEventQ.Dequeue();
+				return m_StatusEventQ.Dequeue();
 			}
-			finally
-			{
-				System.Threading.Monitor.Exit(m_StatusEventQ);
-			}
-			return o;
 		}
 		internal void EventThread( Object state )
 		{
