@@ -353,7 +353,7 @@ namespace Symbol.MagStripe
 			m_clsMarshal = new MagStripeMarshal( this );
 			m_ReadEventQ = new Queue();
 			m_StatusEventQ = new Queue();
-			if ( m_clsDevice.DeviceName == "Simulate" )
+			if ( m_clsDevice.DeviceName == Generic.Device.SIMULATE )
 			{
 				m_bIsSimulated = true;
 			}
