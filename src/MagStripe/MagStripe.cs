@@ -188,55 +188,55 @@ namespace MagStripe
 				Reader.Parameters.ReservedChar1.format = (byte)privateMagStripeParameters.ReservedChar1.format; 
 
 			if(privateMagStripeParameters.ReservedChar1.sr_ascii != 0)
-				Reader.Parameters.ReservedChar1.sr_ascii = (ushort)privateMagStripeParameters.ReservedChar1.sr_ascii; 
+				Reader.Parameters.ReservedChar1.sr_ascii = privateMagStripeParameters.ReservedChar1.sr_ascii; 
 
 			if(privateMagStripeParameters.ReservedChar1.sr_bits != 0)
-				Reader.Parameters.ReservedChar1.sr_bits = (ushort)privateMagStripeParameters.ReservedChar1.sr_bits; 
+				Reader.Parameters.ReservedChar1.sr_bits = privateMagStripeParameters.ReservedChar1.sr_bits; 
 
 			if(privateMagStripeParameters.ReservedChar2.format != 0)
 				Reader.Parameters.ReservedChar2.format = (byte)privateMagStripeParameters.ReservedChar2.format; 
 
 			if(privateMagStripeParameters.ReservedChar2.sr_ascii != 0)
-				Reader.Parameters.ReservedChar2.sr_ascii = (ushort)privateMagStripeParameters.ReservedChar2.sr_ascii; 
+				Reader.Parameters.ReservedChar2.sr_ascii = privateMagStripeParameters.ReservedChar2.sr_ascii; 
 
 			if(privateMagStripeParameters.ReservedChar2.sr_bits != 0)
-				Reader.Parameters.ReservedChar2.sr_bits = (ushort)privateMagStripeParameters.ReservedChar2.sr_bits; 
+				Reader.Parameters.ReservedChar2.sr_bits = privateMagStripeParameters.ReservedChar2.sr_bits; 
 
 			if(privateMagStripeParameters.ReservedChar3.format != 0)
 				Reader.Parameters.ReservedChar3.format = (byte)privateMagStripeParameters.ReservedChar3.format; 
 
 			if(privateMagStripeParameters.ReservedChar3.sr_ascii != 0)
-				Reader.Parameters.ReservedChar3.sr_ascii = (ushort)privateMagStripeParameters.ReservedChar3.sr_ascii; 
+				Reader.Parameters.ReservedChar3.sr_ascii = privateMagStripeParameters.ReservedChar3.sr_ascii; 
 
 			if(privateMagStripeParameters.ReservedChar3.sr_bits != 0)
-				Reader.Parameters.ReservedChar3.sr_bits = (ushort)privateMagStripeParameters.ReservedChar3.sr_bits; 
+				Reader.Parameters.ReservedChar3.sr_bits = privateMagStripeParameters.ReservedChar3.sr_bits; 
 
 			if(privateMagStripeParameters.ReservedChar4.format != 0)
 				Reader.Parameters.ReservedChar4.format = (byte)privateMagStripeParameters.ReservedChar4.format; 
 
 			if(privateMagStripeParameters.ReservedChar4.sr_ascii != 0)
-				Reader.Parameters.ReservedChar4.sr_ascii = (ushort)privateMagStripeParameters.ReservedChar4.sr_ascii; 
+				Reader.Parameters.ReservedChar4.sr_ascii = privateMagStripeParameters.ReservedChar4.sr_ascii; 
 
 			if(privateMagStripeParameters.ReservedChar4.sr_bits != 0)
-				Reader.Parameters.ReservedChar4.sr_bits = (ushort)privateMagStripeParameters.ReservedChar4.sr_bits; 
+				Reader.Parameters.ReservedChar4.sr_bits = privateMagStripeParameters.ReservedChar4.sr_bits; 
 
 			if(privateMagStripeParameters.ReservedChar5.format != 0)
 				Reader.Parameters.ReservedChar5.format = (byte)privateMagStripeParameters.ReservedChar5.format; 
 
 			if(privateMagStripeParameters.ReservedChar5.sr_ascii != 0)
-				Reader.Parameters.ReservedChar5.sr_ascii = (ushort)privateMagStripeParameters.ReservedChar5.sr_ascii; 
+				Reader.Parameters.ReservedChar5.sr_ascii = privateMagStripeParameters.ReservedChar5.sr_ascii; 
 
 			if(privateMagStripeParameters.ReservedChar5.sr_bits != 0)
-				Reader.Parameters.ReservedChar5.sr_bits = (ushort)privateMagStripeParameters.ReservedChar5.sr_bits; 
+				Reader.Parameters.ReservedChar5.sr_bits = privateMagStripeParameters.ReservedChar5.sr_bits; 
 
 			if(privateMagStripeParameters.ReservedChar6.format != 0)
 				Reader.Parameters.ReservedChar6.format = (byte)privateMagStripeParameters.ReservedChar6.format; 
 
 			if(privateMagStripeParameters.ReservedChar6.sr_ascii != 0)
-				Reader.Parameters.ReservedChar6.sr_ascii = (ushort)privateMagStripeParameters.ReservedChar6.sr_ascii; 
+				Reader.Parameters.ReservedChar6.sr_ascii = privateMagStripeParameters.ReservedChar6.sr_ascii; 
 
 			if(privateMagStripeParameters.ReservedChar6.sr_bits != 0)
-				Reader.Parameters.ReservedChar6.sr_bits = (ushort)privateMagStripeParameters.ReservedChar6.sr_bits; 
+				Reader.Parameters.ReservedChar6.sr_bits = privateMagStripeParameters.ReservedChar6.sr_bits; 
 		}
 
 

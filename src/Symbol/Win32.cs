@@ -235,7 +235,7 @@ namespace Symbol
 		{
 			// Retrieve dword value
 			int lpType;
-			int nDataSize = (int)SymbolMarshal.DwordSize;
+			int nDataSize = SymbolMarshal.DwordSize;
 			uint dwValue = 0;
 			nValue = 0;
 			IntPtr ipq = SymbolMarshal.AllocHGlobal(nDataSize);

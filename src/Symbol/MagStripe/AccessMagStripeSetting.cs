@@ -110,7 +110,7 @@ namespace Symbol.MagStripe
 		/// The base is copied first; the flag then decides between copying every slot into new
 		/// objects and setting m_Objects to null.
 		/// </summary>
-		public AccessMagStripeSetting( AccessMagStripeSetting msrParams, bool bRecurseIntoSubClasses) : base((Accessable)msrParams) 
+		public AccessMagStripeSetting( AccessMagStripeSetting msrParams, bool bRecurseIntoSubClasses) : base(msrParams) 
 			//Deep copy constructor
 		{
 			if(bRecurseIntoSubClasses)

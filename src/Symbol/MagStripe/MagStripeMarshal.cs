@@ -220,7 +220,7 @@ namespace Symbol.MagStripe
             // zeros rather than leftover memory.
             for (int i = 0; i < baEncryptedPINData.Length; ++i)
             {
-                Marshal.WriteByte(ipEncryptedPINData, (int)i, (byte)0);
+                Marshal.WriteByte(ipEncryptedPINData, i, 0);
             }
 
             Results eRet = (Results)MSR_GetPINBlock(m_clsReader.m_hReader, sPANData, btEncryptionFormat, ushPINEntryTimeout, ipEncryptedPINData);
@@ -234,7 +234,7 @@ namespace Symbol.MagStripe
             // so the array reference stays the same.
             for (int i = 0; i < baEncryptedPINData.Length; ++i)
             {
-                baEncryptedPINData[i] = Marshal.ReadByte(ipEncryptedPINData, (int)i);
+                baEncryptedPINData[i] = Marshal.ReadByte(ipEncryptedPINData, i);
             }
 
             SymbolMarshal.FreeHGlobal(ipEncryptedPINData);

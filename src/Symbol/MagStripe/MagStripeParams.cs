@@ -112,7 +112,7 @@ namespace Symbol.MagStripe
                 // A null value throws NullReferenceException here before the length check; the
                 // limit is MaxPrePostSize characters, so 10 is accepted and 11 fails with
                 // MSR3000_ERR_SIZE.
-                if (value.Length > (int) MagStripeMarshal.MaxPrePostSize)
+                if (value.Length > MagStripeMarshal.MaxPrePostSize)
                 {
                     // Post/Preamble is too long. Illegal value!
                     throw new Symbol.Exceptions.OperationFailureException("Preamble", Results.MSR3000_ERR_SIZE);
@@ -135,7 +135,7 @@ namespace Symbol.MagStripe
             {
                 // Same rule as Preamble: at most MaxPrePostSize characters, and null is not
                 // accepted.
-                if (value.Length > (int) MagStripeMarshal.MaxPrePostSize)
+                if (value.Length > MagStripeMarshal.MaxPrePostSize)
                 {
                     // Post/Preamble is too long. Illegal value!
                     throw new Symbol.Exceptions.OperationFailureException("Postamble", Results.MSR3000_ERR_SIZE);
@@ -249,7 +249,7 @@ namespace Symbol.MagStripe
             { 
                 // Track formats may be at most TrackFormatLength characters, so five is accepted
                 // and six is rejected; null throws before the check.
-                if (value.Length > (int) MagStripeMarshal.TrackFormatLength)
+                if (value.Length > MagStripeMarshal.TrackFormatLength)
                 {
                     // Track Format is too long. Illegal value!
                     throw new Symbol.Exceptions.OperationFailureException( "Track1Format", Results.MSR3000_ERR_SIZE );
@@ -268,7 +268,7 @@ namespace Symbol.MagStripe
             set
             {
                 // Same length rule as Track1Format.
-                if (value.Length > (int) MagStripeMarshal.TrackFormatLength)
+                if (value.Length > MagStripeMarshal.TrackFormatLength)
                 {
                     // Track Format is too long. Illegal value!
                     throw new Symbol.Exceptions.OperationFailureException("Track2Format", Results.MSR3000_ERR_SIZE);
@@ -287,7 +287,7 @@ namespace Symbol.MagStripe
             set
             {
                 // Same length rule as Track1Format.
-                if (value.Length > (int) MagStripeMarshal.TrackFormatLength)
+                if (value.Length > MagStripeMarshal.TrackFormatLength)
                 {
                     // Track Format is too long. Illegal value!
                     throw new Symbol.Exceptions.OperationFailureException("Track3Format", Results.MSR3000_ERR_SIZE);

@@ -46,18 +46,18 @@ namespace Symbol.MagStripe
 		/// <summary>
 		/// return format of the reserved character
 		/// </summary>
-		public byte format {get {return (byte)rc[AccessMagStripeSetting.ReservedChar.format];} set {rc[AccessMagStripeSetting.ReservedChar.format] = (uint)value; msrSetting.Modified = true;}}
+		public byte format {get {return (byte)rc[AccessMagStripeSetting.ReservedChar.format];} set {rc[AccessMagStripeSetting.ReservedChar.format] = value; msrSetting.Modified = true;}}
 
 		/// <summary>
 		/// return ASCII char of the reserved character
 		/// </summary>
-		public ushort sr_ascii {get{return (ushort)rc[AccessMagStripeSetting.ReservedChar.sr_ascii];} set {rc[AccessMagStripeSetting.ReservedChar.sr_ascii] = (uint)value; msrSetting.Modified = true;}}
+		public ushort sr_ascii {get{return (ushort)rc[AccessMagStripeSetting.ReservedChar.sr_ascii];} set {rc[AccessMagStripeSetting.ReservedChar.sr_ascii] = value; msrSetting.Modified = true;}}
 
 	
 		/// <summary>
 		/// return bit pattern of the reserved character
 		/// </summary>
-		public ushort sr_bits {get {return (ushort)rc[AccessMagStripeSetting.ReservedChar.sr_bits];} set {rc[AccessMagStripeSetting.ReservedChar.sr_bits] = (uint)value; msrSetting.Modified = true;}}
+		public ushort sr_bits {get {return (ushort)rc[AccessMagStripeSetting.ReservedChar.sr_bits];} set {rc[AccessMagStripeSetting.ReservedChar.sr_bits] = value; msrSetting.Modified = true;}}
 
 
 	}

@@ -103,7 +103,7 @@ namespace Symbol.Marshaller
 			nOffset	= UnmarshalWordFrom(pPtr, nOffset, ref ms);
 			// The DateTime constructor throws when the fields are out of range, for example an
 			// all-zero buffer with month 0.
-			dt = new DateTime((int)year, (int)month, (int)day, (int)h, (int)m, (int)s, (int)ms);
+			dt = new DateTime(year, month, day, h, m, s, ms);
 			return nOffset;
 		}
 
