@@ -93,13 +93,12 @@ namespace Symbol
 				return m_LastPropertyInfo;
 			}
 
-			int i, j;
+			int i;
 			Type t = this.GetType();
 			ArrayList al = new ArrayList();
 			PropertyInfo[] pi = t.GetProperties( BindingFlags.Public | BindingFlags.Instance );
 
-			// j counts the accepted properties and is never read.
-			for( i = 0, j = 0 ; i < pi.Length ; i++ )
+			for( i = 0 ; i < pi.Length ; i++ )
 			{
 				PropertyNameAttribute[] pAttrs = (PropertyNameAttribute[])pi[i].GetCustomAttributes( typeof( PropertyNameAttribute ), true );
 
@@ -178,7 +177,6 @@ namespace Symbol
 						}
 
 						al.Add( pa );
-						j++;
 					}
 				}
 			}

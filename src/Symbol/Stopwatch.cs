@@ -20,9 +20,7 @@ namespace Symbol
         /// </summary>
         public TimeSpan stop()
         {
-            DateTime e = DateTime.Now;
-            TimeSpan ts = e - dt;
-            return ts;
+            return DateTime.Now - dt;
         }
 
     }

@@ -356,8 +356,7 @@ namespace Symbol
 		}
 		public static int W32GetLastErrorCode()
 		{
-			uint dwErrorCode = GetLastError();
-			return (int) dwErrorCode;
+			return (int) GetLastError();
 		}
 		/// <summary>
 		/// The cursor is only changed when the value actually changes, so repeated sets are cheap.

@@ -191,8 +191,7 @@ namespace Symbol.MagStripe
         public override Symbol.Generic.ReaderData NewReaderData()
         {
             // Same 500 buffer size as the parameterless ReaderData constructor.
-            Symbol.Generic.ReaderData clsGenericReaderData = new ReaderData(500);
-            return clsGenericReaderData;
+            return new ReaderData(500);
         }
 
 

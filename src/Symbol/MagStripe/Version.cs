@@ -29,12 +29,7 @@ namespace Symbol.MagStripe
 				m_sFWVersion = version.szFWVersion;
 				m_sAPIVersion = version.szAPIVersion;
 
-				System.Reflection.Assembly asm = System.Reflection.Assembly.GetExecutingAssembly();
-				
-							
-				System.Reflection.AssemblyName asmname = asm.GetName();
-
-				m_sAsmVersion = asmname.Version.ToString(3);
+				m_sAsmVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString(3);
 
 			}
 		}
