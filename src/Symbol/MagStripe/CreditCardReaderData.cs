@@ -56,20 +56,20 @@ namespace Symbol.MagStripe
                     {
                         return false;
                     }
-                    int iTmpNum = Track1Data.IndexOf("^", 1);
-                    if (iTmpNum == -1)
+                    int iCaret = Track1Data.IndexOf("^", 1);
+                    if (iCaret == -1)
                     {
                         return false;
                     }
 
                     // Example: "B1234^DOE/J^2512" gives number "1234", name "DOE/J", year 25 and
                     // month 12.
-                    m_CardNumber = Track1Data.Substring(1, iTmpNum - 1);
+                    m_CardNumber = Track1Data.Substring(1, iCaret - 1);
 
-                    int iTmp = iTmpNum + 1;
+                    int iNameStart = iCaret + 1;
 
-                    iTmpNum = Track1Data.IndexOf("^", iTmp);
-                    if (iTmpNum == -1)
+                    iCaret = Track1Data.IndexOf("^", iNameStart);
+                    if (iCaret == -1)
                     {
                         return false;
                     }
@@ -78,8 +78,8 @@ namespace Symbol.MagStripe
                     int imonth = 0;
                     try
                     {
-                        iYear = System.Convert.ToInt32(Track1Data.Substring(iTmpNum + 1, 2));
-                        imonth = System.Convert.ToInt32(Track1Data.Substring(iTmpNum + 3, 2));
+                        iYear = System.Convert.ToInt32(Track1Data.Substring(iCaret + 1, 2));
+                        imonth = System.Convert.ToInt32(Track1Data.Substring(iCaret + 3, 2));
                     }
                     catch
                     {
@@ -95,7 +95,7 @@ namespace Symbol.MagStripe
                     // The text follows the current culture's short date pattern.
                     m_ExpirationDate = dtDate.ToShortDateString();
 
-                    m_CardHolderName = Track1Data.Substring(iTmp, iTmpNum - iTmp);
+                    m_CardHolderName = Track1Data.Substring(iNameStart, iCaret - iNameStart);
 
 
                     return true;

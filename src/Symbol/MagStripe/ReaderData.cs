@@ -552,9 +552,8 @@ namespace Symbol.MagStripe
 		{
 			// Example: "%B12^AB^2512?;12=25?;99?" gives track 1 "B12^AB^2512", track 2 "12=25" and
 			// track 3 "99". Sentinels are dropped.
-			string sTmp = sRawData;
-			int iTmp = 0;
-			int iTmp2 = 0;
+			int iStart = 0;
+			int iEnd = 0;
 			m_sTrack1 = m_sTrack2 = m_sTrack3 = "";
 
 			/*
@@ -562,22 +561,22 @@ namespace Symbol.MagStripe
 			 */
 			if (true == m_bTrack1Decode) 
 			{
-				iTmp = sTmp.IndexOf('%');	// Find the start sentinel.
-				if (-1 != iTmp) 
+				iStart = sRawData.IndexOf('%');	// Find the start sentinel.
+				if (-1 != iStart) 
 				{
-					iTmp2 = sTmp.IndexOf('?', iTmp);
-					if (-1 == iTmp2) 	// '?' can be missing.
+					iEnd = sRawData.IndexOf('?', iStart);
+					if (-1 == iEnd) 	// '?' can be missing.
 					{
 						// Without '?', track 1 ends at track 2's start sentinel.
-						iTmp2 = sTmp.IndexOf(';', iTmp);
-						if (-1 == iTmp2) // ';' can be missing too.
+						iEnd = sRawData.IndexOf(';', iStart);
+						if (-1 == iEnd) // ';' can be missing too.
 						{
 							// With no end marker at all, the end index falls back to the last
 							// character.
-							iTmp2 = sTmp.Length - 1;
+							iEnd = sRawData.Length - 1;
 						}
 					}
-					m_sTrack1 = sTmp.Substring(iTmp + 1, iTmp2 - iTmp - 1);
+					m_sTrack1 = sRawData.Substring(iStart + 1, iEnd - iStart - 1);
 				}
 			}
 
@@ -586,18 +585,18 @@ namespace Symbol.MagStripe
 			 */
 			if (true == m_bTrack2Decode) 
 			{
-				// The search starts at track 1's end. iTmp2 stays 0 when track 1 was skipped or
+				// The search starts at track 1's end. iEnd stays 0 when track 1 was skipped or
 				// had no '%', so the whole string is searched.
-				iTmp = sTmp.IndexOf(';', iTmp2);
-				if (-1 != iTmp) 
+				iStart = sRawData.IndexOf(';', iEnd);
+				if (-1 != iStart) 
 				{
-					iTmp2 = sTmp.IndexOf('?', iTmp);
-					if (-1 == iTmp2) 
+					iEnd = sRawData.IndexOf('?', iStart);
+					if (-1 == iEnd) 
 					{
-						iTmp2 = sTmp.Length - 1;
+						iEnd = sRawData.Length - 1;
 					}
 
-					m_sTrack2 = sTmp.Substring(iTmp + 1, iTmp2 - iTmp - 1);
+					m_sTrack2 = sRawData.Substring(iStart + 1, iEnd - iStart - 1);
 				}
 			}
 
@@ -610,48 +609,48 @@ namespace Symbol.MagStripe
 			{
 				// Start sentinels are tried in the order ';', '%', '+', each from the previous
 				// track's end. If none is found, Track3Data stays empty.
-				iTmp = sTmp.IndexOf(';', iTmp2);
-				if (-1 == iTmp) 
+				iStart = sRawData.IndexOf(';', iEnd);
+				if (-1 == iStart) 
 				{
-					iTmp = sTmp.IndexOf('%', iTmp2);
-					if (-1 == iTmp) 
+					iStart = sRawData.IndexOf('%', iEnd);
+					if (-1 == iStart) 
 					{
-						iTmp = sTmp.IndexOf('+', iTmp2);
-						if (-1 == iTmp) 
+						iStart = sRawData.IndexOf('+', iEnd);
+						if (-1 == iStart) 
 						{
 							return;
 						}
 						else
 						{
-							iTmp2 = sTmp.IndexOf('?', iTmp);
-							if (-1 == iTmp2) 
+							iEnd = sRawData.IndexOf('?', iStart);
+							if (-1 == iEnd) 
 							{
-								iTmp2 = sTmp.Length - 1;
+								iEnd = sRawData.Length - 1;
 							}
 							
-							m_sTrack3 = sTmp.Substring(iTmp + 1, iTmp2 - iTmp - 1);
+							m_sTrack3 = sRawData.Substring(iStart + 1, iEnd - iStart - 1);
 						}
 					}
 					else
 					{
-						iTmp2 = sTmp.IndexOf('?', iTmp);
-						if (-1 == iTmp2) 
+						iEnd = sRawData.IndexOf('?', iStart);
+						if (-1 == iEnd) 
 						{
-							iTmp2 = sTmp.Length - 1;
+							iEnd = sRawData.Length - 1;
 						}
 						
-						m_sTrack3 = sTmp.Substring(iTmp + 1, iTmp2 - iTmp - 1);
+						m_sTrack3 = sRawData.Substring(iStart + 1, iEnd - iStart - 1);
 					}
 				} 
 				else 
 				{
-					iTmp2 = sTmp.IndexOf('?', iTmp);
-					if (-1 == iTmp2) 
+					iEnd = sRawData.IndexOf('?', iStart);
+					if (-1 == iEnd) 
 					{
-						iTmp2 = sTmp.Length - 1;
+						iEnd = sRawData.Length - 1;
 					}
 					
-					m_sTrack3 = sTmp.Substring(iTmp + 1, iTmp2 - iTmp - 1);
+					m_sTrack3 = sRawData.Substring(iStart + 1, iEnd - iStart - 1);
 				}
 			}
 		}
@@ -666,30 +665,29 @@ namespace Symbol.MagStripe
             // Any PAN set by the caller is replaced here, or becomes null when none parses.
             m_sPANData = null;
 
-            string sTmp = sRawData;
-            int iTmp = 0;
-            int iTmp2 = 0;
+            int iStart = 0;
+            int iEnd = 0;
 
             // Track 1 form first: "%B1234567890^..." gives "1234567890".
-            iTmp = sTmp.IndexOf("%B");
-            if (-1 != iTmp)
+            iStart = sRawData.IndexOf("%B");
+            if (-1 != iStart)
             {
-                iTmp2 = sTmp.IndexOf('^', iTmp);
-                if (-1 != iTmp2)
+                iEnd = sRawData.IndexOf('^', iStart);
+                if (-1 != iEnd)
                 {
-                    m_sPANData = sTmp.Substring(iTmp + 2, iTmp2 - iTmp - 2);
+                    m_sPANData = sRawData.Substring(iStart + 2, iEnd - iStart - 2);
                 }
             }
 
             if (null == m_sPANData)
             {
                 // Falls back to track 2 form: ";1234567890=..." gives "1234567890".
-                iTmp = sTmp.IndexOf(';');
-                if (-1 != iTmp)
+                iStart = sRawData.IndexOf(';');
+                if (-1 != iStart)
                 {
-                    iTmp2 = sTmp.IndexOf('=', iTmp);
-                    if (-1 != iTmp2)
-                        m_sPANData = sTmp.Substring(iTmp + 1, iTmp2 - iTmp - 1);
+                    iEnd = sRawData.IndexOf('=', iStart);
+                    if (-1 != iEnd)
+                        m_sPANData = sRawData.Substring(iStart + 1, iEnd - iStart - 1);
                     else
                         return false;
                 }
