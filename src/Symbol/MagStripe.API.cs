@@ -144,9 +144,9 @@ namespace Symbol
 							// Range values are min, min+inc and so on up to max, so inc must be
 							// nonzero. min 0, max 10, inc 5 gives 3 values (0, 5, 10). min 0, max
 							// 10, inc 4 gives 3 values (0, 4, 8), since the division truncates.
-							int num = (max-min)/inc+1;
-							pa.m_ValueList = new PropertyValueAttribute[num];
-							for( int iV = 0 ; iV < num ;iV++ )
+							int nValues = (max-min)/inc+1;
+							pa.m_ValueList = new PropertyValueAttribute[nValues];
+							for( int iV = 0 ; iV < nValues ;iV++ )
 							{
 								pa.m_ValueList[iV] = new PropertyValueAttribute( min.ToString(),min );
 								min += inc;

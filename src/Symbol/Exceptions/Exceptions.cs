@@ -103,20 +103,20 @@ namespace Symbol.Exceptions
 		/// This stores the error code passed to the constructor, and DebugResult returns it
 		/// unchanged.
 		/// </summary>
-		private int num;
+		private int m_nDebugResult;
 
 		/// <summary>DebugModeException constructor</summary>
 		/// <param name="sMessage">Message string describing the exception</param>
 		/// <param name="debugInfo">Integer containing the specific debug mode error code</param>
 		public DebugModeException(string sMessage, int debugInfo) : base(sMessage) 
 		{
-			num = debugInfo;
+			m_nDebugResult = debugInfo;
 		}
 
 		/// <summary>The specific debug mode error code associated with this exception</summary>
 		public int DebugResult
 		{
-			get { return num; }
+			get { return m_nDebugResult; }
 		}
 	}
 
